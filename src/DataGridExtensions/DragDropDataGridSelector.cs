@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Windows.Controls;
+using Microsoft.Windows.Themes;
 
 using Utilities.Helpers;
 using System.Windows.Media;
@@ -15,7 +15,7 @@ using System.Windows.Input;
 using System.ComponentModel;
 using System.Windows.Markup;
 using System.Windows.Controls.Primitives;
-using DataGridCell = Microsoft.Windows.Controls.DataGridCell;
+using DataGridCell = System.Windows.Controls.DataGridCell;
 
 namespace ControlLibrary.DataGridExtensions
 {
@@ -322,7 +322,7 @@ namespace ControlLibrary.DataGridExtensions
 
 
 
-        private void SelectedCellsChanged(object sender, Microsoft.Windows.Controls.SelectedCellsChangedEventArgs e)
+        private void SelectedCellsChanged(object sender, System.Windows.Controls.SelectedCellsChangedEventArgs e)
         {
             this.UpdateSelection();
         }
@@ -562,7 +562,7 @@ namespace ControlLibrary.DataGridExtensions
         {
             this.dataGrid = dg;
 
-            this.dataGrid.SelectedCellsChanged+=new Microsoft.Windows.Controls.SelectedCellsChangedEventHandler(SelectedCellsChanged);
+            this.dataGrid.SelectedCellsChanged+=new System.Windows.Controls.SelectedCellsChangedEventHandler(SelectedCellsChanged);
             this.dataGrid.Drop += new DragEventHandler(dataGrid_Drop);
             ConnectToVisualDataGrid();
         }
@@ -598,7 +598,7 @@ namespace ControlLibrary.DataGridExtensions
                 mainCanvas.Children.Remove(selectionCanvas);
                 // Unsubscribing with a new delegate works because delegates compare equal by
                 // target and method.
-                this.dataGrid.SelectedCellsChanged-=new Microsoft.Windows.Controls.SelectedCellsChangedEventHandler(SelectedCellsChanged);
+                this.dataGrid.SelectedCellsChanged-=new System.Windows.Controls.SelectedCellsChangedEventHandler(SelectedCellsChanged);
                 this.dataGrid.Drop -= new DragEventHandler(dataGrid_Drop);
                 if (this.dgScrollViewer != null)
                 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Microsoft.Windows.Controls;
+using System.Windows.Controls;
 
 namespace ControlLibrary.DataGridExtensions
 {

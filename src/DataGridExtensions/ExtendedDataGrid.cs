@@ -9,7 +9,7 @@ namespace ControlLibrary.DataGridExtensions
     using System.Windows;
     using System.Windows.Data;
     using System.Windows.Input;
-    using Microsoft.Windows.Controls;
+    using System.Windows.Controls;
 
     using ContextMenuEventArgs = System.Windows.Controls.ContextMenuEventArgs;
     using ItemsControl = System.Windows.Controls.ItemsControl;

@@ -2,15 +2,14 @@ using System.Windows.Controls;
 using System.Windows;
 using System;
 using System.Windows.Input;
-using Microsoft.Windows.Controls;
 using ControlLibrary.Resources;
 using System.ComponentModel;
 using System.Windows.Threading;
 using Utilities.Helpers;
 using System.Windows.Data;
-using DataGridRow = Microsoft.Windows.Controls.DataGridRow;
-using DataGridRowEventArgs = Microsoft.Windows.Controls.DataGridRowEventArgs;
-using DataGridRowEditEndingEventArgs = Microsoft.Windows.Controls.DataGridRowEditEndingEventArgs;
+using DataGridRow = System.Windows.Controls.DataGridRow;
+using DataGridRowEventArgs = System.Windows.Controls.DataGridRowEventArgs;
+using DataGridRowEditEndingEventArgs = System.Windows.Controls.DataGridRowEditEndingEventArgs;
 /*
 для DataGrid от Microsoft
 
@@ -46,7 +45,7 @@ namespace ControlLibrary.DataGridExtensions
             rowBorder.SetValue(Border.BorderThicknessProperty, new TemplateBindingExtension(Control.BorderThicknessProperty));
             rowBorder.SetValue(Border.SnapsToDevicePixelsProperty, true);
 
-            var grid = new FrameworkElementFactory(typeof(Microsoft.Windows.Controls.Primitives.SelectiveScrollingGrid));
+            var grid = new FrameworkElementFactory(typeof(System.Windows.Controls.Primitives.SelectiveScrollingGrid));
 
             var label = new FrameworkElementFactory(typeof(TextBlock));
             label.SetValue(TextBlock.TextProperty, ResStrings.NewItemDataGridText);

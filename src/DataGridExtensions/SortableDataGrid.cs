@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using ControlLibrary.DataGridExtensions.DataGridFilters;
-using Microsoft.Windows.Controls;
+using System.Windows.Controls;
 using Utilities.DataVirtualization;
 
 namespace ControlLibrary.DataGridExtensions {

@@ -14,12 +14,11 @@ using System.Windows.Media;
 using ControlLibrary.DataGridExtensions;
 using ControlLibrary.DataGridExtensions.DataGridFilters;
 using ControlLibrary.Popups.MessageBox;
-using Microsoft.Windows.Controls;
 using Utilities;
 using Utilities.MVVM;
 using Utilities.DataVirtualization;
 using Utilities.Helpers;
-using DataGridColumn = Microsoft.Windows.Controls.DataGridColumn;
+using DataGridColumn = System.Windows.Controls.DataGridColumn;
 
 namespace ControlLibrary.SelectionControls
 {

@@ -2,11 +2,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using Microsoft.Windows.Controls;
 
 namespace ControlLibrary.SpecialControls
 {
-    public class LocalizationTextColumn : Microsoft.Windows.Controls.DataGridTemplateColumn
+    public class LocalizationTextColumn : System.Windows.Controls.DataGridTemplateColumn
     {
         #region Properties
 

@@ -15,11 +15,10 @@ using System.Windows.Threading;
 using ControlLibrary.DataGridExtensions.DataGridFilters.CollectionFilters;
 using ControlLibrary.DataGridExtensions.DataGridFilters.Filters;
 using ControlLibrary.DataGridExtensions.DataGridFilters.Profile;
-using Microsoft.Windows.Controls.Primitives;
 using Utilities.DataVirtualization;
 using Utilities.Helpers;
 using Utilities.Xaml;
-using DataGridColumnHeadersPresenter = Microsoft.Windows.Controls.Primitives.DataGridColumnHeadersPresenter;
+using DataGridColumnHeadersPresenter = System.Windows.Controls.Primitives.DataGridColumnHeadersPresenter;
 
 namespace ControlLibrary.DataGridExtensions.DataGridFilters
 {
