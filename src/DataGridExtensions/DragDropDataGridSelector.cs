@@ -139,7 +139,7 @@ namespace ControlLibrary.DataGridExtensions
         //CONSTRUCTOR
         public DragDropDataGridSelector()
         {
-            this.Child = mainCanvas;
+            base.Child = mainCanvas;
 
             mainCanvas.ClipToBounds = true;
             mainCanvas.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;

@@ -192,7 +192,7 @@ namespace ControlLibrary.DataGridExtensions
             // instances. Null is passed through so that clearing the selection still works.
             if (DataVirtualizationHelper.IsAsyncVirtualizedCollection(this.ItemsSource) && newValue != null)
             {
-                object unifiedData = ((IDataWrapper)newValue).UnifiedData;
+                object unifiedData = newValue is IDataWrapper ? ((IDataWrapper)newValue).UnifiedData : newValue;
                 // The wrapper type is built from the runtime type of the unwrapped data. For
                 // example, a Customer in UnifiedData gives DataWrapper<Customer>. A value that
                 // already has that exact type is returned as it is.

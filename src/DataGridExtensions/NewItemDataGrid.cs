@@ -107,7 +107,7 @@ namespace ControlLibrary.DataGridExtensions
                     // to start an add instead of editing another row.
                     this.CurrentItem = row.Item;
 
-                    var cell = DataGridHelper.GetCell(this.Items.IndexOf(row.Item), 0, this);
+                    var cell = DataGridHelper.GetCell(this, this.Items.IndexOf(row.Item), 0);
                     
                     if (cell != null)
                     {
