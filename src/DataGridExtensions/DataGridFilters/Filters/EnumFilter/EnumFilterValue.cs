@@ -70,7 +70,7 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters.Filters.EnumFilter
                 // Each int is converted to the property's type so Equal gets matching operand
                 // types; the terms are chained with OrElse, e.g. values 1 and 3 give (x.F == 1) ||
                 // (x.F == 3).
-                Expression currExp = Expression.Equal(exp, Expression.Constant(Convert.ChangeType(item, fieldType)));
+                Expression currExp = Expression.Equal(exp, Expression.Constant(fieldType.IsEnum ? Enum.ToObject(fieldType, item) : Convert.ChangeType(item, fieldType)));
                 if (body == null)
                     body = currExp;
                 else

@@ -109,7 +109,7 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters.Filters.EnumFilter
             if (SelectedValues.Count == 0)
                 this.Value = null;
             else
-                this.Value = new EnumFilterValue() { Items = this.SelectedValues };
+                this.Value = new EnumFilterValue() { Items = new ObservableCollection<int>(this.SelectedValues) };
         }
 
         protected override void ValueChanged(BasicFilterValue newValue)

@@ -1,0 +1,10 @@
+namespace ControlLibrary.DataGridExtensions.DataGridFilters.Filters.TextFilter
+{
+    public enum TextFilterMode
+    {
+        /// <summary>
+        /// The value starts with the text.
+        /// </summary>
+        StartsWith
+    }
+}
