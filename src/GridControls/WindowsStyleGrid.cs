@@ -91,6 +91,7 @@ namespace ControlLibrary.GridControls
                 {
                     Restore(me, item);
                 }
+                splitter.State = HideState.Normal;
             }
         }
 
