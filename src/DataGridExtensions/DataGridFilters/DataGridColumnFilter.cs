@@ -1,13 +1,11 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.ComponentModel;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using ControlLibrary.DataGridExtensions.DataGridFilters.CollectionFilters;
 using ControlLibrary.DataGridExtensions.DataGridFilters.Filters;
 using ControlLibrary.DataGridExtensions.DataGridFilters.Filters.EnumFilter;
 using ControlLibrary.DataGridExtensions.DataGridFilters.Filters.TextFilter;
@@ -118,7 +116,7 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters
         /// </summary>
         private BasicFilterType CreateFilterType()
         {
-            Type propertyType = GetPropertyType(GetItemType(grid.ItemsSource), FilterId);
+            Type propertyType = GetPropertyType(StandardCollectionFilter.GetItemType(grid.ItemsSource), FilterId);
             if (propertyType != null)
                 propertyType = Nullable.GetUnderlyingType(propertyType) ?? propertyType;
             if (propertyType != null && propertyType.IsEnum)
@@ -142,18 +140,6 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters
             {
                 isValueFromFilter = false;
             }
-        }
-
-        private static Type GetItemType(IEnumerable items)
-        {
-            if (items == null)
-                return null;
-            Type enumerable = items.GetType().GetInterfaces().FirstOrDefault(
-                type => type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>));
-            if (enumerable != null && enumerable.GetGenericArguments()[0] != typeof(object))
-                return enumerable.GetGenericArguments()[0];
-            object first = items.Cast<object>().FirstOrDefault(item => item != null);
-            return first == null ? null : first.GetType();
         }
 
         private static Type GetPropertyType(Type type, string path)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -24,7 +25,7 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters.CollectionFilters
         public void ApplyFilter(IEnumerable<BasicFilterValue> values)
         {
             List<BasicFilterValue> list = values == null ? new List<BasicFilterValue>() : values.ToList();
-            Type itemType = list.Count == 0 ? null : GetItemType();
+            Type itemType = list.Count == 0 ? null : GetItemType(view.SourceCollection);
             view.Filter = itemType == null
                 ? null
                 : (Predicate<object>)typeof(StandardCollectionFilter)
@@ -34,15 +35,18 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters.CollectionFilters
         }
 
         /// <summary>
-        /// The T of the source's IEnumerable&lt;T&gt;, else the type of its first item.
+        /// The T of the items' IEnumerable&lt;T&gt;, else the type of their first item; null for no
+        /// items.
         /// </summary>
-        private Type GetItemType()
+        internal static Type GetItemType(IEnumerable items)
         {
-            Type enumerable = view.SourceCollection.GetType().GetInterfaces().FirstOrDefault(
+            if (items == null)
+                return null;
+            Type enumerable = items.GetType().GetInterfaces().FirstOrDefault(
                 type => type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>));
             if (enumerable != null && enumerable.GetGenericArguments()[0] != typeof(object))
                 return enumerable.GetGenericArguments()[0];
-            object first = view.SourceCollection.Cast<object>().FirstOrDefault(item => item != null);
+            object first = items.Cast<object>().FirstOrDefault(item => item != null);
             return first == null ? null : first.GetType();
         }
 
