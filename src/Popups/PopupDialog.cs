@@ -33,8 +33,6 @@ namespace ControlLibrary.Popups
             window.Closed += (sender, e) =>
             {
                 workspace.RequestClose -= requestClose;
-                // Content goes so that the workspace's view can be shown again in another window.
-                window.Content = null;
                 if (!isClosed)
                 {
                     isClosed = true;

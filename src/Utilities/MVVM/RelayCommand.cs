@@ -19,8 +19,6 @@ namespace Utilities.MVVM
 
         public RelayCommand(Action<T> execute, Predicate<T> canExecute)
         {
-            if (execute == null)
-                throw new ArgumentNullException("execute");
             this.execute = execute;
             this.canExecute = canExecute;
         }
