@@ -15,7 +15,7 @@ namespace ControlLibrary.Popups
         {
             var window = new Window
             {
-                Title = workspace.DisplayName,
+                Title = workspace.DisplayName ?? string.Empty,
                 Content = workspace.Content,
                 WindowStartupLocation = WindowStartupLocation.CenterScreen,
                 ShowInTaskbar = false

@@ -24,9 +24,9 @@ namespace ControlLibrary.Popups.EditBoxes
             SetBinding(KeyDownCommandProperty, new Binding("KeyDownCommand"));
         }
 
-        protected override void OnPreviewKeyDown(KeyEventArgs e)
+        protected override void OnKeyDown(KeyEventArgs e)
         {
-            base.OnPreviewKeyDown(e);
+            base.OnKeyDown(e);
             if (KeyDownCommand != null && KeyDownCommand.CanExecute(e))
                 KeyDownCommand.Execute(e);
         }
