@@ -16,7 +16,6 @@ namespace ControlLibrary.Splash
         /// </summary>
         static Thread thread;
         static T splash;
-        static DispatcherProcessingDisabled snapshot;
 
         /// <summary>
         /// Start method within a new thread
@@ -65,7 +64,7 @@ namespace ControlLibrary.Splash
         }
 
         /// <summary>
-        /// Hides the splash screen and disables dispatcher processing
+        /// Hides the splash screen; Resume shows it again
         /// </summary>
         public static void Pause()
         {
@@ -73,17 +72,15 @@ namespace ControlLibrary.Splash
             {
                 splash.Dispatcher.Invoke(
                     (Action)(splash.Hide));
-                snapshot = splash.Dispatcher.DisableProcessing(); // Pause processing
             }
         }
 
         public static void Resume()
         {
-            if (thread != null && !thread.IsAlive && splash != null)
+            if (thread != null && thread.IsAlive && splash != null)
             {
                 splash.Dispatcher.Invoke(
                     (Action)(splash.Show));
-                snapshot.Dispose();
             }
         }
     }
