@@ -62,9 +62,9 @@ namespace ControlLibrary.DataGridExtensions
         }
         protected override void OnLoadingRow(DataGridRowEventArgs e)
         {
-            // The first real row's template is kept as the default, because the placeholder row
-            // needs it back before editing can start.
-            if ((defaultRowControlTemplate == null) && (e.Row.Item != CollectionView.NewItemPlaceholder))
+            // The first row's template, read before a placeholder's is swapped, is kept as the
+            // default, because the placeholder row needs it back before editing can start.
+            if (defaultRowControlTemplate == null)
             {
                 defaultRowControlTemplate = e.Row.Template;
             }

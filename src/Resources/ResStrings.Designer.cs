@@ -59,7 +59,7 @@ namespace ControlLibrary.Resources {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Press {0} to create a new entry.
+        ///   Looks up a localized string similar to \nPress {0} to create a new entry.
         /// </summary>
         internal static string CreateNewEntityText {
             get {
@@ -68,7 +68,7 @@ namespace ControlLibrary.Resources {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to press {0} to edit the selected entry.
+        ///   Looks up a localized string similar to \nPress {0} to edit the selected entry.
         /// </summary>
         internal static string EditEntityText {
             get {

@@ -1220,7 +1220,7 @@ namespace ControlLibrary.SelectionControls
       var dropInfo = e.Data.GetData(typeof(DragDropDataGridSelectorData)) as DragDropDataGridSelectorData;
       // Only drags that start in the opposite selector are accepted. Dropping a grid's items onto
       // itself is refused with DragDropEffects.None.
-      if (dropInfo.SelectorName != ddSelectedItems.Name)
+      if (dropInfo == null || dropInfo.SelectorName != ddSelectedItems.Name)
       {
         e.Effects = DragDropEffects.None;
       }
@@ -1240,7 +1240,7 @@ namespace ControlLibrary.SelectionControls
     private void SelectedItemsCheckDropTarget(object sender, DragEventArgs e)
     {
       var dropInfo = e.Data.GetData(typeof(DragDropDataGridSelectorData)) as DragDropDataGridSelectorData;
-      if (dropInfo.SelectorName != ddUnselectedItems.Name)
+      if (dropInfo == null || dropInfo.SelectorName != ddUnselectedItems.Name)
       {
         e.Effects = DragDropEffects.None;
       }

@@ -56,7 +56,7 @@ namespace ControlLibrary.SpecialControls
             {
                 // An empty path clears only the search path; the display path keeps its last
                 // value.
-                SearchMemberPath = null;
+                SearchMemberPath = string.Empty;
             }
             else
             {

@@ -112,13 +112,11 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters
         }
 
         /// <summary>
-        /// An enum property gets the enum filter, any other the text filter.
+        /// An enum property gets the enum filter, any other (a nullable enum too) the text filter.
         /// </summary>
         private BasicFilterType CreateFilterType()
         {
             Type propertyType = GetPropertyType(StandardCollectionFilter.GetItemType(grid.ItemsSource), FilterId);
-            if (propertyType != null)
-                propertyType = Nullable.GetUnderlyingType(propertyType) ?? propertyType;
             if (propertyType != null && propertyType.IsEnum)
                 return new EnumFilterViewModel(propertyType);
             return new TextFilterViewModel(FilterId);

@@ -5,7 +5,7 @@ namespace Utilities.DataVirtualization
     /// <summary>
     /// Holds an item of an async virtualizing collection, loading until its Data arrives. Two
     /// wrappers are equal when their data are, so a selection made with a new wrapper finds the
-    /// collection's own.
+    /// collection's own; two still loading only when they are the same wrapper.
     /// </summary>
     public class DataWrapper<T> : IDataWrapper, INotifyPropertyChanged
     {
@@ -39,12 +39,12 @@ namespace Utilities.DataVirtualization
         public override bool Equals(object obj)
         {
             var other = obj as DataWrapper<T>;
-            return other != null && Equals(data, other.data);
+            return other != null && (data == null ? ReferenceEquals(this, other) : Equals(data, other.data));
         }
 
         public override int GetHashCode()
         {
-            return data == null ? 0 : data.GetHashCode();
+            return data == null ? base.GetHashCode() : data.GetHashCode();
         }
 
         private void OnPropertyChanged(string propertyName)
