@@ -15,7 +15,7 @@ namespace CommonLib
 
         public static void Log(Exception exception)
         {
-            Log(exception == null ? "null exception" : exception.ToString());
+            Log(exception.ToString());
         }
     }
 }

@@ -9,7 +9,7 @@ namespace CommonLib
     public class UnknownException : Exception
     {
         public UnknownException(Exception inner)
-            : base(inner == null ? "Unknown exception" : inner.Message, inner)
+            : base(inner.Message, inner)
         {
             ApplicationLogger.Log(inner);
         }

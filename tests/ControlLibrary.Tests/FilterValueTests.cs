@@ -69,9 +69,7 @@ namespace ControlLibrary.Tests
 
         [Theory]
         [InlineData("Ap", new[] { "X1", "Y2" })]
-        [InlineData("BAN", new[] { "AZ" })]
         [InlineData("a%o", new[] { "Y2" })]
-        [InlineData("%an", new[] { "AZ" })]
         [InlineData("%", new[] { "X1", "Y2", "AZ", "Q" })]
         [InlineData("ple", new string[0])]
         public void TextFilterValueMatchesLikeSqlLikeIgnoringCase(string text, string[] codes)

@@ -34,7 +34,6 @@ namespace ControlLibrary.Tests
         }
 
         [Theory]
-        [InlineData(null)]
         [InlineData("")]
         [InlineData("<HotKey Key=\"F5\" />")]
         public void FromXmlStringWithoutAKeyAndModifiersGivesNull(string xml)

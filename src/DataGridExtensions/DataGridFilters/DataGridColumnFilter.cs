@@ -140,14 +140,10 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters
             }
         }
 
-        private static Type GetPropertyType(Type type, string path)
+        private static Type GetPropertyType(Type type, string name)
         {
-            foreach (string name in path.Split('.'))
-            {
-                var property = type == null ? null : type.GetProperty(name);
-                type = property == null ? null : property.PropertyType;
-            }
-            return type;
+            var property = type == null ? null : type.GetProperty(name);
+            return property == null ? null : property.PropertyType;
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Utilities.MVVM
         public string DisplayName { get; set; }
 
         /// <summary>
-        /// Made on first read and kept, so every host shows the same view.
+        /// Made once, on first read.
         /// </summary>
         public TView Content
         {
