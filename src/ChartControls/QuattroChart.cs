@@ -20,7 +20,7 @@ namespace ControlLibrary.ChartControls
     public class QuattroChart : FrameworkElement
     {
         public static readonly DependencyProperty AutoScaleProperty = DependencyProperty.Register("AutoScale", typeof(bool), typeof(QuattroChart)
-            , new PropertyMetadata(true, OnNeedRedraw));
+            , new PropertyMetadata(true, OnNeedUpdateScale));
         public static readonly DependencyProperty AutoScaleMultipleXProperty = DependencyProperty.Register("AutoScaleMultipleX", typeof(double?), typeof(QuattroChart)
             , new PropertyMetadata(null, OnNeedUpdateScale));
         public static readonly DependencyProperty AutoScaleMultipleYProperty = DependencyProperty.Register("AutoScaleMultipleY", typeof(double?), typeof(QuattroChart)
@@ -38,9 +38,9 @@ namespace ControlLibrary.ChartControls
         public static readonly DependencyProperty YTickCountProperty = DependencyProperty.Register("YTickCount", typeof(int), typeof(QuattroChart)
             , new PropertyMetadata(5, OnNeedUpdateScale));
         public static readonly DependencyProperty XIntervalProperty = DependencyProperty.Register("XInterval", typeof(double?), typeof(QuattroChart)
-            , new PropertyMetadata(null, OnNeedRedraw, CoerceDoubleValue));
+            , new PropertyMetadata(null, OnNeedUpdateScale, CoerceDoubleValue));
         public static readonly DependencyProperty YIntervalProperty = DependencyProperty.Register("YInterval", typeof(double?), typeof(QuattroChart)
-            , new PropertyMetadata(null, OnNeedRedraw, CoerceDoubleValue));
+            , new PropertyMetadata(null, OnNeedUpdateScale, CoerceDoubleValue));
         public static readonly DependencyProperty TickSizeProperty = DependencyProperty.Register("TickSize", typeof(double), typeof(QuattroChart)
             , new PropertyMetadata(10.0, OnNeedRedraw, CoerceDoubleValue));
         public static readonly DependencyProperty TickTextSizeProperty = DependencyProperty.Register("TickTextSize", typeof(double), typeof(QuattroChart)
@@ -744,7 +744,7 @@ namespace ControlLibrary.ChartControls
                     return baseValue;
             }
             else
-                return 0.0;
+                return null;
         }
 
         protected static void OnNeedRedraw(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -819,16 +819,21 @@ namespace ControlLibrary.ChartControls
             switch (e.Action)
             {
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Add:
+                case System.Collections.Specialized.NotifyCollectionChangedAction.Replace:
                     if (e.NewItems != null)
                     {
                         foreach (object elt in e.NewItems)
                         {
                             element = (ChartPrimitive)elt;
+                            AddLogicalChild(element);
                             element.DataContext = DataContext;
                             element.NeedRedraw += new EventHandler(Element_NeedRedraw);
                             element.NeedUpdateScale += new EventHandler(Element_NeedUpdateScale);
                         }
                     }
+                    // A replaced element is let go of as a removed one is.
+                    if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Replace)
+                        goto case System.Collections.Specialized.NotifyCollectionChangedAction.Remove;
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Reset:
@@ -837,13 +842,12 @@ namespace ControlLibrary.ChartControls
                         foreach (object elt in e.OldItems)
                         {
                             element = (ChartPrimitive)elt;
+                            RemoveLogicalChild(element);
                             element.DataContext = null;
                             element.NeedRedraw -= new EventHandler(Element_NeedRedraw);
                             element.NeedUpdateScale -= new EventHandler(Element_NeedUpdateScale);
                         }
                     }
-                    break;
-                case System.Collections.Specialized.NotifyCollectionChangedAction.Replace:
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Move:
                     break;
@@ -902,7 +906,8 @@ namespace ControlLibrary.ChartControls
                 return;
 
             StartFreeze();
-            if (AutoScale)
+            // AutoScale only decides whether the elements widen the bounds; the bounds given in
+            // MinX, MaxX, MinY and MaxY and the intervals are worked out either way.
             {
                 Rect elementRect;
                 double? elementMinX = null;
@@ -913,7 +918,7 @@ namespace ControlLibrary.ChartControls
                 double tmpElementMinY;
                 double tmpElementMaxX;
                 double tmpElementMaxY;
-                if (MinX == null || MinY == null || MaxX == null || MaxY == null)
+                if (AutoScale && (MinX == null || MinY == null || MaxX == null || MaxY == null))
                 {
                     foreach (ChartPrimitive element in Elements)
                     {

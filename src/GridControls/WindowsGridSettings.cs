@@ -78,10 +78,10 @@ namespace ControlLibrary.GridControls
 
             // Settings are captured and saved when the container unloads, after which this
             // instance is detached.
-            container.Unloaded += (sender, e) => Stop();
+            container.Unloaded += Stop;
         }
 
-        private void Stop()
+        private void Stop(object sender, RoutedEventArgs e)
         {           
             gridPartsState.Clear();
 
@@ -100,6 +100,7 @@ namespace ControlLibrary.GridControls
 
             parts.Clear();
             ((IModulesSettings)Application.Current).Save();
+            container.Unloaded -= Stop;
             container = null;
         }
 

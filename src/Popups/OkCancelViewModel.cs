@@ -13,8 +13,8 @@ namespace ControlLibrary.Popups
     {
         #region OkButtonStyle
         /// <summary>
-        /// The style is static, so assigning it changes the Ok button in every instance that binds
-        /// to it afterwards.
+        /// The style is static, so assigning it changes the Ok button in every instance created
+        /// afterwards.
         /// </summary>
         private static Style okButtonStyle;
 
@@ -88,13 +88,13 @@ namespace ControlLibrary.Popups
                                    HorizontalAlignment = HorizontalAlignment.Right
                                };
 
-            // The binding uses this control as its source, so the path resolves to the static
-            // style property. Without a Source it would look on the DataContext instead.
-            okButton.SetBinding(Button.StyleProperty, new Binding("OkButtonStyle") { Source = this });
+            // A binding path cannot reach a static property through an instance source, so the
+            // styles are read once here.
+            okButton.Style = OkButtonStyle;
             // No Source is given, so the command is looked up on the DataContext.
             okButton.SetBinding(Button.CommandProperty, new Binding("ApplyCommand"));
 
-            cancelButton.SetBinding(Button.StyleProperty, new Binding("CancelButtonStyle") { Source = this });
+            cancelButton.Style = CancelButtonStyle;
             cancelButton.SetBinding(Button.CommandProperty, new Binding("CloseCommand"));
             
             panel.Children.Add(okButton);

@@ -20,7 +20,7 @@ namespace ControlLibrary.Popups
         private static Window ownerWindow;
         private static System.Threading.Thread thread = null;
         private static ProgressBarDialog dialog;
-        private static bool isBarInitialized;
+        private static volatile bool isBarInitialized;
 
         #endregion
 

@@ -22,7 +22,8 @@ namespace ControlLibrary.Splash
         /// </summary>
         public static void Start()
         {
-            if (thread == null)
+            // A thread that ended because the user closed the splash cannot start again.
+            if (thread == null || thread.ThreadState == ThreadState.Stopped)
             {
                 thread =
                     new Thread((ThreadStart)(() =>

@@ -106,7 +106,7 @@ namespace ControlLibrary.TextBoxExtensions
             // blocks typing it character by character.
             if (CheckText(MergeWithInput(e.Text)))
             {
-                base.OnTextInput(e);
+                base.OnPreviewTextInput(e);
             }
             else
             {

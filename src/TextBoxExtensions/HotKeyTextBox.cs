@@ -115,7 +115,8 @@ namespace ControlLibrary.TextBoxExtensions
             if ((Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
             {
                 result += ModifierKeys.Alt;
-                if (!((Key == Key.LeftAlt || Key == Key.RightAlt) && Modifiers == ModifierKeys.Alt))
+                if (!((Key == Key.LeftAlt || Key == Key.RightAlt || Key == Key.LeftCtrl || Key == Key.RightCtrl) &&
+                      (Modifiers & ModifierKeys.Shift) != ModifierKeys.Shift))
                 {
                     result += " + ";
                 }

@@ -95,7 +95,7 @@ namespace ControlLibrary.TextBoxExtensions
 
         protected void HideInputErrorMessage()
         {
-            if (!string.IsNullOrEmpty(InputErrorMessage) && errorPopup.IsOpen)
+            if (errorPopup.IsOpen)
                 errorPopup.IsOpen = false;
         }
 
@@ -107,9 +107,8 @@ namespace ControlLibrary.TextBoxExtensions
         {
             if (key == Key.Space)
             {
-                // Space is appended at the end whatever the caret position, so the result checked
-                // can differ from what is really typed mid-text.
-                return Text + " ";
+                // Space goes in at the caret or over the selection, like any typed text.
+                return MergeWithInput(" ");
             }
             if (key == Key.Back)
             {
