@@ -604,6 +604,12 @@ namespace ControlLibrary.DataGridExtensions
                 {
                     this.dgScrollViewer.ScrollChanged -= new ScrollChangedEventHandler(dgScrollViewer_ScrollChanged);
                 }
+                // The parts found in the old grid go with it, so they are looked up again in the
+                // next grid.
+                this.dgScrollViewer = null;
+                this.dgHeaderBorder = null;
+                DisconnectFromOldRows();
+                DisconnectFromOldCells();
             }
         }
 

@@ -137,6 +137,8 @@ namespace ControlLibrary.DataGridExtensions
         private static void BindableSelectedItemsChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ExtendedDataGrid dataGrid = (ExtendedDataGrid)d;
+            if (e.OldValue is INotifyCollectionChanged)
+                ((INotifyCollectionChanged)e.OldValue).CollectionChanged -= dataGrid.SourceSelectedItemsChanged;
             dataGrid.AttachSelectedItems((IList)e.NewValue);
         }
 

@@ -62,6 +62,7 @@ namespace ControlLibrary.DataGridExtensions
         }
         protected override void OnLoadingRow(DataGridRowEventArgs e)
         {
+            base.OnLoadingRow(e);
             // The first row's template, read before a placeholder's is swapped, is kept as the
             // default, because the placeholder row needs it back before editing can start.
             if (defaultRowControlTemplate == null)
@@ -78,6 +79,7 @@ namespace ControlLibrary.DataGridExtensions
         }
         protected override void OnUnloadingRow(DataGridRowEventArgs e)
         {
+            base.OnUnloadingRow(e);
             // Rows are recycled, so a container that showed the placeholder must get the default
             // template back before it is reused for a real item.
             if ((e.Row.Item == CollectionView.NewItemPlaceholder) && (e.Row.Template != defaultRowControlTemplate))
@@ -153,10 +155,10 @@ namespace ControlLibrary.DataGridExtensions
         private object ResetNewItemTemplate(object arg)
         {
             // The placeholder is taken to be the last item; GetRow can return null if that row is
-            // not realized.
+            // not realized, and OnLoadingRow gives it the caption when it is.
             DataGridRow row = DataGridHelper.GetRow(this.Items.Count - 1, this);
 
-            if (row.Template !=  this.newRowControlTemplate)
+            if (row != null && row.Template !=  this.newRowControlTemplate)
             {
                 row.Template = this.newRowControlTemplate;
                 row.UpdateLayout();

@@ -76,21 +76,21 @@ namespace ControlLibrary.DataGridExtensions {
                 FilterPropertyDescription fpd =
                      column == null ? null : FilterSettings.GetFilterProperty(column);
                 // The filter settings may map the column to a different property name, and that
-                // name is what the provider receives and what is stored as the last sort key.
-                if (fpd != null) sortMemberPath = fpd.PropertyName;
+                // name is what the provider receives; the column's own path stays the last sort key.
+                string sortField = fpd != null ? fpd.PropertyName : sortMemberPath;
                 // Paths with a dot name nested properties; the provider is not asked to sort
                 // these, and returning here also leaves the last sort key and direction unchanged.
                 if( // приостановка сортировки при отсортированности sortMemberName 
                     // по нескольким ключам
-                    sortMemberPath != null && sortMemberPath.Contains(".")){
-                    Debug.WriteLine(String.Format("Не умею сортировать по вложенным(сложным) свойствам: ({0})", sortMemberPath));
+                    sortField != null && sortField.Contains(".")){
+                    Debug.WriteLine(String.Format("Не умею сортировать по вложенным(сложным) свойствам: ({0})", sortField));
                     return;
                 }
                IRefreshableVirtualizingCollection collection = (IRefreshableVirtualizingCollection)ItemsSource;
                IBasicSortableItemsProvider provider =
                        (IBasicSortableItemsProvider)collection.ItemsProvider;
                provider.SortDirection = sortDirection;
-               provider.UntypedSortField = sortMemberPath;
+               provider.UntypedSortField = sortField;
                collection.Refresh();
             } else if ((ItemsSource as IBasicVirtualizingCollection) == null) {
                 Items.SortDescriptions.Clear();

@@ -155,16 +155,15 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters
         }
 
         /// <summary>
-        /// Every item is cast to INotifyPropertyChanged here, without the IsNotifyPropertyChanged
-        /// check used elsewhere, so a source with items that do not implement it throws
-        /// InvalidCastException.
+        /// Items are hooked or unhooked only for a source whose item type implements
+        /// INotifyPropertyChanged, the same check as when the source is set.
         /// </summary>
         private static void WatchForItemsPropertyChangingChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var grid = (FilteredDataGrid)d;
             var newValue = (bool)e.NewValue;
 
-            if (grid.ItemsSource != null && !newValue && !IsVirtualizedCollection(grid.ItemsSource))
+            if (grid.ItemsSource != null && !newValue && !IsVirtualizedCollection(grid.ItemsSource) && IsNotifyPropertyChanged(grid.ItemsSource))
             {
                 foreach (var item in grid.ItemsSource)
                 {
@@ -172,7 +171,7 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters
                     eachItem.PropertyChanged -= grid.OnItemPropertyChanged;
                 }
             }
-            else if (grid.ItemsSource != null && newValue && !IsVirtualizedCollection(grid.ItemsSource))
+            else if (grid.ItemsSource != null && newValue && !IsVirtualizedCollection(grid.ItemsSource) && IsNotifyPropertyChanged(grid.ItemsSource))
             {
                 foreach (var item in grid.ItemsSource)
                 {
@@ -400,6 +399,32 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters
         {
             base.OnItemsSourceChanged(oldValue, newValue);
 
+            // Handlers hooked on the earlier source are removed whether the source is cleared or
+            // replaced by another one.
+            if (oldValue != null)
+            {
+                if (IsVirtualizedCollection(oldValue))
+                {
+                    var refreshableVirtCollection = (IRefreshableVirtualizingCollection)oldValue;
+                    var itemsProvider = (IFilteredItemsProvider)refreshableVirtCollection.ItemsProvider;
+                    itemsProvider.PropertyChanged -= ItemsProviderPropertyChanged;
+                }
+
+                if (WatchForCollectionChanging && oldValue is INotifyCollectionChanged)
+                {
+                    ((INotifyCollectionChanged)oldValue).CollectionChanged -= SourceCollectionChanged;
+                }
+
+                if (WatchForItemsPropertyChanging && !IsVirtualizedCollection(oldValue) && IsNotifyPropertyChanged(oldValue))
+                {
+                    foreach (var item in oldValue)
+                    {
+                        var eachItem = (INotifyPropertyChanged)item;
+                        eachItem.PropertyChanged -= OnItemPropertyChanged;
+                    }
+                }
+            }
+
             if (newValue != null)
             {
                 if (IsVirtualizedCollection(newValue))
@@ -430,33 +455,6 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters
             }
             else
             {
-                // Unhooking happens only when ItemsSource becomes null. Handlers hooked on an
-                // earlier source are not removed when the source is replaced by another non-null
-                // one.
-                if (oldValue != null)
-                {
-                    if (IsVirtualizedCollection(oldValue))
-                    {
-                        var refreshableVirtCollection = (IRefreshableVirtualizingCollection)oldValue;
-                        var itemsProvider = (IFilteredItemsProvider)refreshableVirtCollection.ItemsProvider;
-                        itemsProvider.PropertyChanged -= ItemsProviderPropertyChanged;
-                    }
-
-                    if (WatchForCollectionChanging && oldValue is INotifyCollectionChanged)
-                    {
-                        ((INotifyCollectionChanged)oldValue).CollectionChanged -= SourceCollectionChanged;
-                    }
-
-                    if (WatchForItemsPropertyChanging && !IsVirtualizedCollection(oldValue) && IsNotifyPropertyChanged(oldValue))
-                    {
-                        foreach (var item in oldValue)
-                        {
-                            var eachItem = (INotifyPropertyChanged)item;
-                            eachItem.PropertyChanged -= OnItemPropertyChanged;
-                        }
-                    }
-                }
-
                 CollectionFilter = null;
             }
         }

@@ -17,8 +17,7 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters.Filters.EnumFilter
 
 
         /// <summary>
-        /// Order-insensitive comparison: same count and every item found in the other list;
-        /// duplicates could make unequal lists compare equal.
+        /// Order-insensitive comparison: same count and every item as often in the other list.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -41,7 +40,7 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters.Filters.EnumFilter
 
             foreach (var item in this.Items)
             {
-                if (!other.Items.Contains(item))
+                if (this.Items.Count(o => o == item) != other.Items.Count(o => o == item))
                     return false;
             }
 
@@ -50,9 +49,8 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters.Filters.EnumFilter
 
         public override int GetHashCode()
         {
-            // Hashes the collection reference, so equal values with different collections get
-            // different hashes.
-            return (Items == null) ? 0 : Items.GetHashCode();
+            // Only the item count feeds the hash, so it ignores order as Equals does.
+            return (Items == null) ? 0 : Items.Count;
         }
 
         public override Expression GetFilterExpressionBody<TEntityDB>(string fieldName, ParameterExpression parameter)

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 
 namespace ControlLibrary.DataGridExtensions.DataGridFilters.Filters.EnumFilter
@@ -28,7 +29,7 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters.Filters.EnumFilter
         {
             foreach (object item in lbItems.Items)
             {
-                bool isSelected = model.SelectedValues.Contains((int)item);
+                bool isSelected = model.SelectedValues.Contains(Convert.ToInt32(item));
                 if (isSelected && !lbItems.SelectedItems.Contains(item))
                     lbItems.SelectedItems.Add(item);
                 else if (!isSelected && lbItems.SelectedItems.Contains(item))

@@ -67,9 +67,8 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters.Filters.EnumFilter
 
                 foreach (var value in AvailableValues)
                 {
-                    // Unboxing to int throws InvalidCastException unless the enum's underlying
-                    // type is int.
-                    this.SelectedValues.Add((int)value);
+                    // Converted rather than unboxed, so enums over byte or long work too.
+                    this.SelectedValues.Add(Convert.ToInt32(value));
                 }
             }
         }
@@ -80,7 +79,7 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters.Filters.EnumFilter
             {
                 foreach (var item in e.AddedItems)
                 {
-                    int value = (int)item;
+                    int value = Convert.ToInt32(item);
                     // Guards against duplicates so each value is held at most once.
                     if (!this.SelectedValues.Contains(value))
                     {
@@ -93,7 +92,7 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters.Filters.EnumFilter
             {
                 foreach (var item in e.RemovedItems)
                 {
-                    int value = (int)item;
+                    int value = Convert.ToInt32(item);
                     SelectedValues.Remove(value);
                 }
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 
 namespace ControlLibrary.DataGridExtensions.DataGridFilters.Filters.ItemsSourceFilter
@@ -30,12 +31,12 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters.Filters.ItemsSourceF
             if (this.Items == null && filterValue.Items == null) return true;
             if (this.Items == null && filterValue.Items != null) return false;
             if (this.Items != null && filterValue.Items == null) return false;
-            // Both lists are non-null here. With equal counts, finding each item of this list in
-            // the other is enough to match them regardless of order.
+            // Both lists are non-null here. With equal counts, finding each item of this list as
+            // often in the other matches them regardless of order.
             if (this.Items.Count != filterValue.Items.Count) return false;
             foreach (var item in this.Items)
             {
-                if (!filterValue.Items.Contains(item)) return false;
+                if (this.Items.Count(o => Equals(o, item)) != filterValue.Items.Count(o => Equals(o, item))) return false;
             }
             return true;
         }
