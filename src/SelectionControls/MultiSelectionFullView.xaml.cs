@@ -87,11 +87,12 @@ namespace ControlLibrary.SelectionControls
     {
       MultiSelectionFullView view = (MultiSelectionFullView)d;
       view.dgUnselectedItems.Columns.Clear();
+      // The earlier collection no longer forwards its changes to this grid.
+      if (e.OldValue != null)
+        ((ObservableCollection<DataGridColumn>)e.OldValue).CollectionChanged -= view.LeftColumnsCollectionChanged;
       if (e.NewValue != null)
       {
         ObservableCollection<DataGridColumn> columns = (ObservableCollection<DataGridColumn>)e.NewValue;
-        // The handler is attached to the new collection, but nothing detaches it from the old one.
-        // An earlier collection that is still alive keeps forwarding its changes to this grid.
         columns.CollectionChanged += view.LeftColumnsCollectionChanged;
         foreach (DataGridColumn column in columns)
         {
@@ -220,6 +221,8 @@ namespace ControlLibrary.SelectionControls
     {
       MultiSelectionFullView view = (MultiSelectionFullView)d;
       view.dgSelectedItems.Columns.Clear();
+      if (e.OldValue != null)
+        ((ObservableCollection<DataGridColumn>)e.OldValue).CollectionChanged -= view.RightColumnsCollectionChanged;
       if (e.NewValue != null)
       {
         ObservableCollection<DataGridColumn> columns = (ObservableCollection<DataGridColumn>)e.NewValue;
@@ -360,10 +363,9 @@ namespace ControlLibrary.SelectionControls
     private static Object ForceAllowToModifyItemsSourceChangedCallback(DependencyObject d, Object value)
     {
       MultiSelectionFullView view = (MultiSelectionFullView)d;
-      // Coercion keeps the value false-to-true only. If the current ItemsSource cannot be edited
-      // in place because it is not an observable IList, a value of false stays false. A value of
-      // true passes through unchanged.
-      if (!(bool)value)
+      // If the current ItemsSource cannot be edited in place because it is not an observable IList,
+      // a value of true is forced to false.
+      if ((bool)value)
       {
         if (view.ItemsSource != null)
         {
@@ -507,6 +509,9 @@ namespace ControlLibrary.SelectionControls
       get { return itemsSource; }
       set
       {
+        // The earlier source no longer feeds the inner list.
+        if (itemsSource is INotifyCollectionChanged)
+          ((INotifyCollectionChanged)itemsSource).CollectionChanged -= ItemsSourceChanged;
         itemsSource = value;
 
         if (itemsSource != null)
@@ -557,6 +562,10 @@ namespace ControlLibrary.SelectionControls
             dgUnselectedItems.ItemsSource = value;
           }
 
+          // Items selected before the source came are taken out of the left list now.
+          if (SelectedItems.Count > 0)
+            AttachSelectedItems();
+
           // A filter that is already set on the left grid is applied again to the new data.
           dgUnselectedItems.ApplyCurrentFilterImmediately();
         }
@@ -581,6 +590,8 @@ namespace ControlLibrary.SelectionControls
       {
         if (selectedItems != value)
         {
+          if (selectedItems is INotifyCollectionChanged)
+            ((INotifyCollectionChanged)selectedItems).CollectionChanged -= SelectedItemsChanged;
           selectedItems = value;
           AttachSelectedItems();
         }
@@ -803,10 +814,22 @@ namespace ControlLibrary.SelectionControls
           case NotifyCollectionChangedAction.Move:
             break;
           case NotifyCollectionChangedAction.Reset:
-            // Reset is handled only when it carries OldItems. ObservableCollection.Clear raises
-            // Reset with OldItems null, so after SelectedItems.Clear() nothing returns to the left
-            // list here.
-            if (e.OldItems != null)
+            // ObservableCollection.Clear raises Reset with OldItems null: then every source item
+            // that is not selected any more returns to the left list, or, virtualized, every Id
+            // leaves MinusItems.
+            if (e.OldItems == null && IsItemsSourceVirtualized())
+            {
+              ((IMinusItemsProvider)((IRefreshableVirtualizingCollection)ItemsSource).ItemsProvider).MinusItems.Clear();
+            }
+            else if (e.OldItems == null && ItemsSource != null && !AllowToModifyItemsSource)
+            {
+              foreach (object item in ItemsSource)
+              {
+                if (!SelectedItems.Contains(item) && !innerItemsSource.Contains(item))
+                  innerItemsSource.Add(item);
+              }
+            }
+            else if (e.OldItems != null)
             {
               if (IsItemsSourceVirtualized() && (e.OldItems[0].GetType().GetProperty(IdFieldName) != null))
               {

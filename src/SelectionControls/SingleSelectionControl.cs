@@ -718,7 +718,7 @@ namespace ControlLibrary.SelectionControls
 				{
 					if (ind >= SearchMemberPathes.Count) break;
 					string path = SearchMemberPathes[ind];
-					string str = (string.IsNullOrEmpty(prop) ? "%" : prop);
+					string str = (string.IsNullOrEmpty(prop) ? "%" : prop.Trim());
 					if (path.Contains("|"))
 					{
 						List<TextFilterValue> orFilters = new List<TextFilterValue>();
@@ -757,7 +757,8 @@ namespace ControlLibrary.SelectionControls
 		/// Edits the selected item in OrModify mode, or in SlashModify mode when force is set.
 		/// Otherwise it creates an instance of the item type, taken from an array or the first
 		/// generic argument of the source, which needs a parameterless constructor. Returns null
-		/// when no type is found or when the host rejects the object.
+		/// when no type is found, when a part cannot be converted to its property's type or when
+		/// the host rejects the object; an edited item then gets its old values back.
 		/// </summary>
 		private object CreateNewOrEditSelected(bool force)
 		{
@@ -794,6 +795,8 @@ namespace ControlLibrary.SelectionControls
 
 			int ind = 0;
 			bool changed = false;
+			bool converted = true;
+			var oldValues = new Dictionary<PropertyInfo, object>();
 			foreach (string prop in properties)
 			{
 				string path = null;
@@ -822,15 +825,27 @@ namespace ControlLibrary.SelectionControls
 				{
 					// Non-string properties are parsed with their TypeConverter, which throws if
 					// the text cannot be converted.
-					object val = p.PropertyType != typeof(string)
-						? TypeDescriptor.GetConverter(p.PropertyType).ConvertFromString(str)
-						: str;
+					object val;
+					try
+					{
+						val = p.PropertyType != typeof(string)
+							? TypeDescriptor.GetConverter(p.PropertyType).ConvertFromString(str)
+							: str;
+					}
+					catch (Exception)
+					{
+						converted = false;
+						break;
+					}
 
+					if (!oldValues.ContainsKey(p)) oldValues.Add(p, p.GetValue(value, null));
 					p.SetValue(value, val, null);
 				}
 				ind++;
 			}
-			return RaiseOnCreatedNew(value) ? value : null;
+			if (converted && RaiseOnCreatedNew(value)) return value;
+			foreach (var oldValue in oldValues) oldValue.Key.SetValue(value, oldValue.Value, null);
+			return null;
 		}
 
 		#endregion

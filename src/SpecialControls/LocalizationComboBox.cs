@@ -14,9 +14,7 @@ namespace ControlLibrary.SpecialControls
         public LocalizationComboBox()
             : base()
         {
-            // Subscribes to a static event, so the static event keeps every instance reachable for
-            // as long as the application runs.
-            LocalizationControls.MainLanguageChanged += LocalizationComboBox_MainLanguageChanged;
+            LocalizationControls.FollowMainLanguage(this, LocalizationComboBox_MainLanguageChanged);
         }
 
 

@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 
 namespace ControlLibrary.SpecialControls
 {
@@ -28,6 +29,28 @@ namespace ControlLibrary.SpecialControls
         }
 
         public static event EventHandler MainLanguageChanged;
+
+        /// <summary>
+        /// Hands handler to MainLanguageChanged only while element is loaded, so the static event
+        /// keeps no discarded control alive; a change made while it was not loaded reaches it when
+        /// it loads.
+        /// </summary>
+        internal static void FollowMainLanguage(FrameworkElement element, EventHandler handler)
+        {
+            E_VisibleLanguage seenLanguage = mainLanguage;
+            element.Loaded += (sender, e) =>
+            {
+                MainLanguageChanged -= handler;
+                MainLanguageChanged += handler;
+                if (seenLanguage != mainLanguage)
+                    handler(element, EventArgs.Empty);
+            };
+            element.Unloaded += (sender, e) =>
+            {
+                MainLanguageChanged -= handler;
+                seenLanguage = mainLanguage;
+            };
+        }
         #endregion
 
         #region Private Member

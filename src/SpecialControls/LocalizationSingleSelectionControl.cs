@@ -14,7 +14,7 @@ namespace ControlLibrary.SpecialControls
         public LocalizationSingleSelectionControl()
             : base()
         {
-            LocalizationControls.MainLanguageChanged += LocalizationSingleSelectionControl_MainLanguageChanged;
+            LocalizationControls.FollowMainLanguage(this, LocalizationSingleSelectionControl_MainLanguageChanged);
         }
 
         #region LocalizePropertyPath Dependency Property
@@ -54,8 +54,8 @@ namespace ControlLibrary.SpecialControls
         {
             if (string.IsNullOrEmpty(LocalizePropertyPath))
             {
-                // An empty path clears only the search path; the display path keeps its last
-                // value.
+                // An empty path clears both paths.
+                DisplayMemberPath = string.Empty;
                 SearchMemberPath = string.Empty;
             }
             else

@@ -17,15 +17,14 @@ namespace ControlLibrary.SpecialControls
         public LocalizationSingleTextBlock()
             : base()
         {
-            // This static subscription keeps every instance reachable; both constructors must
-            // subscribe so the block follows language changes either way.
-            LocalizationControls.MainLanguageChanged += LocalizationSingleTextBlock_MainLanguageChanged;
+            // Both constructors must subscribe so the block follows language changes either way.
+            LocalizationControls.FollowMainLanguage(this, LocalizationSingleTextBlock_MainLanguageChanged);
         }
 
         public LocalizationSingleTextBlock(Inline inline)
             : base(inline)
         {
-            LocalizationControls.MainLanguageChanged += LocalizationSingleTextBlock_MainLanguageChanged;
+            LocalizationControls.FollowMainLanguage(this, LocalizationSingleTextBlock_MainLanguageChanged);
         }
 
         #region LocalizePropertyPath Dependency Property

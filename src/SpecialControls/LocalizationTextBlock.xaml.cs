@@ -22,7 +22,7 @@ namespace ControlLibrary.SpecialControls
 
             // - 订阅多语言切换时候的控制事件;
             // - 已经需要更新文字内容;
-            LocalizationControls.MainLanguageChanged += LocalizationTextBlock_MainLanguageChanged;
+            LocalizationControls.FollowMainLanguage(this, LocalizationTextBlock_MainLanguageChanged);
             // Copies the current property values, defaults included, onto the parts, because
             // change callbacks fire only on later changes.
             PART_FirstText.Text = FirstText;
@@ -143,13 +143,9 @@ namespace ControlLibrary.SpecialControls
             string propertyPath = e.NewValue as string;
             if (string.IsNullOrEmpty(propertyPath))
             {
-                // - 设置为null表示取消绑定;
-                Binding boundInfo = null;
-                
-                // Passing a null binding to SetBinding removes the existing binding from the
-                // property.
-                this.SetBinding(FirstTextProperty, boundInfo);
-                this.SetBinding(SecondTextProperty, boundInfo);
+                // SetBinding takes no null binding, so the bindings are cleared instead.
+                BindingOperations.ClearBinding(this, FirstTextProperty);
+                BindingOperations.ClearBinding(this, SecondTextProperty);
             }
             else
             {

@@ -168,7 +168,7 @@ namespace ControlLibrary.SpecialControls
         public LocalizationTextBox()
         {
             InitializeComponent();
-            LocalizationControls.MainLanguageChanged += LocalizationTextBox_MainLanguageChanged;
+            LocalizationControls.FollowMainLanguage(this, LocalizationTextBox_MainLanguageChanged);
 
             // explicitly set property 
             PART_FirstText.Text = FirstText;
@@ -181,8 +181,8 @@ namespace ControlLibrary.SpecialControls
             PART_SecondText.FontWeight = SecondFontWeight;
             PART_SecondText.FontStyle = SecondFontStyle;
 
-            // Runs once here for the initial order. After that it runs only when
-            // MainLanguageChanged fires.
+            // Runs once here for the initial order. After that it runs when the main language
+            // changes.
             updatePartsLayout();
         }
 
@@ -316,8 +316,8 @@ namespace ControlLibrary.SpecialControls
             // A null or empty path takes this branch instead of building suffixed paths.
             if (string.IsNullOrEmpty(path))
             {
-                this.SetBinding(FirstTextProperty, (Binding)null);
-                this.SetBinding(SecondTextProperty, (Binding)null);
+                BindingOperations.ClearBinding(this, FirstTextProperty);
+                BindingOperations.ClearBinding(this, SecondTextProperty);
             }
             else
             {
