@@ -144,7 +144,7 @@ namespace ControlLibrary.ChartControls
         public QuattroChart()
         {
             Elements = new ChartPrimitivesCollection();
-            updateScaleTimer.Elapsed += (param0, param1) =>
+            updateScaleTimer.Elapsed += (sender, e) =>
                 {
                     updateScaleTimer.Stop();
                     UpdateScale();

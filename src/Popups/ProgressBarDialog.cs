@@ -156,7 +156,7 @@ namespace ControlLibrary.Popups
                     Dialog.MainPanel.Children.Add(Dialog.CreteView(isIndeterminate, description, startValue, maxValue, out barIndex));
                     // Closing the window shuts down this thread's dispatcher, which ends
                     // ShowDialog and lets the thread exit.
-                    Dialog.Closed += (sender2, e2) => Dialog.Dispatcher.InvokeShutdown();
+                    Dialog.Closed += (sender, e) => Dialog.Dispatcher.InvokeShutdown();
                     Dialog.Deactivated += OnPreviewLostKeyboardFocus;
                     // Must be false before ShowDialog; otherwise OnClosing would allow the window
                     // to close and the deactivation handler would stop re-activating it.

@@ -1169,11 +1169,11 @@ namespace ControlLibrary.SelectionControls
 
     public event Action<DataGridColumnFilter> UnselectedItems_FilterRegistered;
 
-    void dgUnselectedItems_FilterRegistered(DataGridColumnFilter obj)
+    void dgUnselectedItems_FilterRegistered(DataGridColumnFilter filter)
     {
       if (UnselectedItems_FilterRegistered != null)
       {
-        UnselectedItems_FilterRegistered(obj);
+        UnselectedItems_FilterRegistered(filter);
       }
     }
 

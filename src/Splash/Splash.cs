@@ -32,7 +32,7 @@ namespace ControlLibrary.Splash
                         splash.Show();
                         // Closing the window shuts down this thread's dispatcher, so
                         // Dispatcher.Run returns and the thread ends.
-                        splash.Closed += new EventHandler((sender2, e2) => splash.Dispatcher.InvokeShutdown());
+                        splash.Closed += (sender, e) => splash.Dispatcher.InvokeShutdown();
                         Dispatcher.Run();
                     }));
                 // WPF windows need an STA thread, and the apartment must be set before the thread

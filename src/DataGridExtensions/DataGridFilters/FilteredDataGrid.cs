@@ -222,17 +222,17 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters
             get { return FiltersValues.Values.Where(o => o != null); }
         }
 
-        public event Action<DataGridColumnFilter> FilterRegistered = param0 => { };
+        public event Action<DataGridColumnFilter> FilterRegistered = filter => { };
 
-        public event Action<FilteredDataGrid, IEnumerable<BasicFilterValue>> FilterApplied = (param0, param1) => { };
+        public event Action<FilteredDataGrid, IEnumerable<BasicFilterValue>> FilterApplied = (grid, values) => { };
 
-        public event MouseEventHandler MouseEnterFilterButton = (param0, param1) => { };
+        public event MouseEventHandler MouseEnterFilterButton = (sender, e) => { };
 
-        public event MouseEventHandler MouseLeaveFilterButton = (param0, param1) => { };
+        public event MouseEventHandler MouseLeaveFilterButton = (sender, e) => { };
 
-        public event EventHandler FilterOpened = (param0, param1) => { };
+        public event EventHandler FilterOpened = (sender, e) => { };
 
-        public event EventHandler FilterClosed = (param0, param1) => { };
+        public event EventHandler FilterClosed = (sender, e) => { };
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
