@@ -1001,18 +1001,16 @@ namespace ControlLibrary.Popups.MessageBox
             case MessageBoxImage.None:
                 break;
             case MessageBoxImage.Error:
-                // Each constant equals the numeric value of its case label in MessageBoxImage. For
-                // example, Error is 16, which is 0x10.
-                MessageBeep(0x00000010);
+                MessageBeep((uint)MessageBoxImage.Error);
                 break;
             case MessageBoxImage.Question:
-                MessageBeep(0x00000020);
+                MessageBeep((uint)MessageBoxImage.Question);
                 break;
             case MessageBoxImage.Exclamation:
-                MessageBeep(0x00000030);
+                MessageBeep((uint)MessageBoxImage.Exclamation);
                 break;
             case MessageBoxImage.Asterisk:
-                MessageBeep(0x00000040);
+                MessageBeep((uint)MessageBoxImage.Asterisk);
                 break;
             }
         }
