@@ -783,12 +783,10 @@ namespace ControlLibrary.ChartControls
         {
             StartFreeze();
 
-            ChartPrimitive element;
             if (e.OldValue != null)
             {
-                foreach (ChartPrimitive elt in ((ChartPrimitivesCollection)e.OldValue))
+                foreach (ChartPrimitive element in ((ChartPrimitivesCollection)e.OldValue))
                 {
-                    element = elt;
                     RemoveLogicalChild(element);
                     element.DataContext = null;
                     element.NeedRedraw -= new EventHandler(Element_NeedRedraw);
@@ -798,9 +796,8 @@ namespace ControlLibrary.ChartControls
             }
             if (e.NewValue != null)
             {
-                foreach (ChartPrimitive elt in ((ChartPrimitivesCollection)e.NewValue))
+                foreach (ChartPrimitive element in ((ChartPrimitivesCollection)e.NewValue))
                 {
-                    element = elt;
                     AddLogicalChild(element);
                     element.DataContext = DataContext;
                     element.NeedRedraw += new EventHandler(Element_NeedRedraw);
@@ -815,16 +812,14 @@ namespace ControlLibrary.ChartControls
         private void Elements_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             StartFreeze();
-            ChartPrimitive element;
             switch (e.Action)
             {
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Add:
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Replace:
                     if (e.NewItems != null)
                     {
-                        foreach (object elt in e.NewItems)
+                        foreach (ChartPrimitive element in e.NewItems)
                         {
-                            element = (ChartPrimitive)elt;
                             AddLogicalChild(element);
                             element.DataContext = DataContext;
                             element.NeedRedraw += new EventHandler(Element_NeedRedraw);
@@ -839,9 +834,8 @@ namespace ControlLibrary.ChartControls
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Reset:
                     if (e.OldItems != null)
                     {
-                        foreach (object elt in e.OldItems)
+                        foreach (ChartPrimitive element in e.OldItems)
                         {
-                            element = (ChartPrimitive)elt;
                             RemoveLogicalChild(element);
                             element.DataContext = null;
                             element.NeedRedraw -= new EventHandler(Element_NeedRedraw);

@@ -239,9 +239,8 @@ namespace ControlLibrary.DataGridExtensions
                     this.mainCanvas.Children.Add(this.selectionCanvas);
                     
 
-                    double doubleZero = 0.0;
-                    this.dataGrid.SetValue(Canvas.TopProperty, doubleZero);
-                    this.dataGrid.SetValue(Canvas.LeftProperty, doubleZero);
+                    this.dataGrid.SetValue(Canvas.TopProperty, 0.0);
+                    this.dataGrid.SetValue(Canvas.LeftProperty, 0.0);
                     // A Canvas does not stretch its children, so the grid is sized by hand here
                     // and again on every arrange.
                     this.dataGrid.Width = this.ActualWidth;

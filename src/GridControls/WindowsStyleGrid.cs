@@ -63,8 +63,7 @@ namespace ControlLibrary.GridControls
             var visibleEzpanders = new List<HideableGridSplitter>();
             foreach (var child in me.TheGrid.Children)
             {
-                var o = child;
-                var ex = o as HideableGridSplitter;
+                var ex = child as HideableGridSplitter;
                 if (ex != null && ex != splitter)
                 {
                     visibleEzpanders.Add(ex);
@@ -83,8 +82,7 @@ namespace ControlLibrary.GridControls
                 var removed = new List<ContentControl>();
                 foreach (var child in me.RestorationPanel.Children)
                 {
-                    var o = child;
-                    var lbl = o as ContentControl;
+                    var lbl = child as ContentControl;
                     if (lbl != null && lbl.Tag is Removed) removed.Add(lbl);
                 }
                 foreach (var item in removed)
@@ -111,8 +109,6 @@ namespace ControlLibrary.GridControls
                 Name = splitter.SplitterCaptionString
             };
 
-
-            var elements = new List<UIElement>();
 
             foreach (UIElement child in me.TheGrid.Children)
             {

@@ -685,15 +685,13 @@ namespace ControlLibrary.SelectionControls
         // Selection is tracked by Id only when the first selected item has a property named
         // IdFieldName. Items without it, such as dynamic row objects, fall through to the
         // innerItemsSource branch.
-        object dataItem;
         //adding lines to MinusItems list if items are of T type and not of dynamic type (BindableObject) for ItemsSource to listen for changes
         if (IsItemsSourceVirtualized() && (SelectedItems[0].GetType().GetProperty(IdFieldName) != null))
         {
           IRefreshableVirtualizingCollection collection = (IRefreshableVirtualizingCollection)this.ItemsSource;
           IMinusItemsProvider provider = (IMinusItemsProvider)collection.ItemsProvider;
-          foreach (object item in SelectedItems)
+          foreach (object dataItem in SelectedItems)
           {
-            dataItem = item;
             // The Id value is unboxed as long, so the Id property must be of type long. Any other
             // type, including int, throws InvalidCastException here. The Contains check keeps each
             // Id in MinusItems at most once.
@@ -715,9 +713,8 @@ namespace ControlLibrary.SelectionControls
             // itself and raises those events.
             isSelectedItemsChanged = true;
             //clean the itemsSource out of everything we need
-            foreach (object item in SelectedItems)
+            foreach (object dataItem in SelectedItems)
             {
-              dataItem = item;
               // Removing an item that is not in innerItemsSource does nothing, so a selected item
               // missing from the source is ignored.
               innerItemsSource.Remove(dataItem);
@@ -760,9 +757,8 @@ namespace ControlLibrary.SelectionControls
             {
               IRefreshableVirtualizingCollection collection = (IRefreshableVirtualizingCollection)ItemsSource;
               IMinusItemsProvider provider = (IMinusItemsProvider)collection.ItemsProvider;
-              foreach (object item in e.NewItems)
+              foreach (object dataItem in e.NewItems)
               {
-                object dataItem = item;
                 if (!provider.MinusItems.Contains((long)dataItem.GetType().GetProperty(IdFieldName).GetValue(dataItem, null)))
                 {
                   provider.MinusItems.Add((long)dataItem.GetType().GetProperty(IdFieldName).GetValue(dataItem, null));
@@ -771,9 +767,8 @@ namespace ControlLibrary.SelectionControls
             }
             else
             {
-              foreach (object item in e.NewItems)
+              foreach (object dataItem in e.NewItems)
               {
-                object dataItem = item;
                 innerItemsSource.Remove(dataItem);
               }
             }
@@ -786,17 +781,15 @@ namespace ControlLibrary.SelectionControls
               {
                 IRefreshableVirtualizingCollection collection = (IRefreshableVirtualizingCollection)ItemsSource;
                 IMinusItemsProvider provider = (IMinusItemsProvider)collection.ItemsProvider;
-                foreach (object item in e.OldItems)
+                foreach (object dataItem in e.OldItems)
                 {
-                  object dataItem = item;
                   provider.MinusItems.Remove((long)dataItem.GetType().GetProperty(IdFieldName).GetValue(dataItem, null));
                 }
               }
               else
               {
-                foreach (object item in e.OldItems)
+                foreach (object dataItem in e.OldItems)
                 {
-                  object dataItem = item;
                   var newItem = dataItem as INewItem;
                   // An item that is new, meaning it does not come from the source data, does not
                   // go back into the available list when it is deselected.
@@ -841,9 +834,8 @@ namespace ControlLibrary.SelectionControls
               }
               else
               {
-                foreach (object item in e.OldItems)
+                foreach (object dataItem in e.OldItems)
                 {
-                  object dataItem = item;
                   var newItem = dataItem as INewItem;
                   if (newItem != null && newItem.IsNew)
                     continue;
@@ -883,9 +875,8 @@ namespace ControlLibrary.SelectionControls
             // twice.
             if ((e.NewItems != null) && !AllowToModifyItemsSource)
             {
-              foreach (object item in e.NewItems)
+              foreach (object dataItem in e.NewItems)
               {
-                object dataItem = item;
                 innerItemsSource.Add(dataItem);
               }
             }
@@ -893,9 +884,8 @@ namespace ControlLibrary.SelectionControls
           case NotifyCollectionChangedAction.Remove:
             if (e.OldItems != null)
             {
-              foreach (object item in e.OldItems)
+              foreach (object dataItem in e.OldItems)
               {
-                object dataItem = item;
                 // An item deleted from the source is also dropped from the selection. The
                 // isItemsSourceChanged flag keeps SelectedItemsChanged from adding it back to
                 // innerItemsSource.
@@ -907,7 +897,7 @@ namespace ControlLibrary.SelectionControls
                 //Inner collection stores all the items even if they are binded to another collection
                 if (!AllowToModifyItemsSource)
                 {
-                  innerItemsSource.Remove((dataItem));
+                  innerItemsSource.Remove(dataItem);
                 }
               }
             }

@@ -137,7 +137,7 @@ namespace ControlLibrary.SelectionControls
 
 		public object FindedItem
 		{
-			get { return (object)GetValue(FindedItemProperty); }
+			get { return GetValue(FindedItemProperty); }
 			set { SetValue(FindedItemProperty, value); }
 		}
 

@@ -26,7 +26,7 @@ namespace ControlLibrary.Splash
             if (thread == null || thread.ThreadState == ThreadState.Stopped)
             {
                 thread =
-                    new Thread((ThreadStart)(() =>
+                    new Thread(() =>
                     {
                         splash = new T();
                         splash.Show();
@@ -34,7 +34,7 @@ namespace ControlLibrary.Splash
                         // Dispatcher.Run returns and the thread ends.
                         splash.Closed += (sender, e) => splash.Dispatcher.InvokeShutdown();
                         Dispatcher.Run();
-                    }));
+                    });
                 // WPF windows need an STA thread, and the apartment must be set before the thread
                 // starts.
                 thread.SetApartmentState(ApartmentState.STA);

@@ -337,9 +337,8 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters
 
                 foreach (var filter in filters)
                 {
-                    var temp = filter; 
-                    var value = profile.Values.FirstOrDefault(o => o.PropertyName == temp.FilterId);
-                    temp.Value = value;
+                    var value = profile.Values.FirstOrDefault(o => o.PropertyName == filter.FilterId);
+                    filter.Value = value;
                 }
             }
         }
@@ -478,10 +477,9 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters
                 {
                     foreach (var value in itemsProvider.FilterData)
                     {
-                        var temp = value;
                         // SingleOrDefault throws if two registered filters share the same
                         // FilterId.
-                        var filter = Filters.SingleOrDefault(o => o.FilterId == temp.PropertyName);
+                        var filter = Filters.SingleOrDefault(o => o.FilterId == value.PropertyName);
                         if (filter != null)
                         {
                             filter.Value = value;
@@ -641,7 +639,7 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters
                 Dispatcher.Invoke(DispatcherPriority.Normal,
                                   new TimerDispatcherDelegate(TimerElapsedInCurrentThread),
                                   sender,
-                                  new object[] { e });
+                                  e);
             }
             catch (InvalidOperationException)
             {
