@@ -157,7 +157,7 @@ namespace ControlLibrary.Popups
                     // Closing the window shuts down this thread's dispatcher, which ends
                     // ShowDialog and lets the thread exit.
                     Dialog.Closed += (sender, e) => Dialog.Dispatcher.InvokeShutdown();
-                    Dialog.Deactivated += OnPreviewLostKeyboardFocus;
+                    Dialog.Deactivated += Dialog_Deactivated;
                     // Must be false before ShowDialog; otherwise OnClosing would allow the window
                     // to close and the deactivation handler would stop re-activating it.
                     isHided = false;
@@ -642,7 +642,7 @@ namespace ControlLibrary.Popups
         /// Attached to Deactivated. The dialog re-activates itself whenever it loses activation
         /// while shown, which keeps it in front of the locked owner.
         /// </summary>
-        private static void OnPreviewLostKeyboardFocus(object sender, EventArgs e)
+        private static void Dialog_Deactivated(object sender, EventArgs e)
         {
             if (!isHided)
             {
