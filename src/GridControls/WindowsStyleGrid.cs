@@ -60,18 +60,18 @@ namespace ControlLibrary.GridControls
         /// </summary>
         static void Extend(this IWindowsStyleGridContainer me, HideableGridSplitter splitter)
         {
-            var visibleEzpanders = new List<HideableGridSplitter>();
+            var visibleSplitters = new List<HideableGridSplitter>();
             foreach (var child in me.TheGrid.Children)
             {
                 var ex = child as HideableGridSplitter;
                 if (ex != null && ex != splitter)
                 {
-                    visibleEzpanders.Add(ex);
+                    visibleSplitters.Add(ex);
                 }
             }
-            if (visibleEzpanders.Count > 0)
+            if (visibleSplitters.Count > 0)
             {
-                foreach (var ex in visibleEzpanders)
+                foreach (var ex in visibleSplitters)
                 {
                     DoRemove(me, ex);
                 }
